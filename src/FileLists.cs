@@ -191,10 +191,8 @@ namespace jp.lanleto.filedivider {
             if (to.children.ContainsKey(name)) {
                 throw new IOException("Cannot create '" + dst + "' because a file or folder with the same name already exists.");
             }
-            for (string up = parentOf(dst); find(up) != null; up = parentOf(up)) {
-                if (find(up) == node) {
-                    throw new IOException("Cannot move '" + src + "' into itself.");
-                }
+            if (key(dst).StartsWith(key(src) + "/", StringComparison.Ordinal)) {
+                throw new IOException("Cannot move '" + src + "' into itself.");
             }
             from.children.Remove(Path.GetFileName(key(src)));
             to.children[name] = node;
