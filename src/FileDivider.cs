@@ -72,7 +72,7 @@ namespace jp.lanleto.filedivider {
             int i = 0;
             int length = entries.Length;
             foreach (string entry in entries) {
-                string basename = entry;
+                string basename = Path.GetFileName(entry);
                 i++;
                 if (this.strPostfix != null) {
                     string postfix = this.strPostfix;
@@ -93,9 +93,6 @@ namespace jp.lanleto.filedivider {
                             int index = basename.IndexOf(word, StringComparison.Ordinal);
                             if (word.Substring(0, 2) == "*.") {
                                 index = basename.LastIndexOf(word.Substring(1, word.Length - 1), StringComparison.Ordinal);
-                                if (index >= 0) {
-                                    break;
-                                }
                             } else if (word.Substring(0, 2) == "?.") {
                                 index = basename.LastIndexOf(word.Substring(1, word.Length - 1), StringComparison.Ordinal);
                             }
@@ -587,9 +584,6 @@ namespace jp.lanleto.filedivider {
                                     int index = name.IndexOf(word, StringComparison.Ordinal);
                                     if (word.Substring(0, 2) == "*.") {
                                         index = name.LastIndexOf(word.Substring(1, word.Length-1), StringComparison.Ordinal);
-                                        if (index >= 0) {
-                                            break;
-                                        }
                                     } else if (word.Substring(0, 2) == "?.") {
                                         index = name.LastIndexOf(word.Substring(1, word.Length-1), StringComparison.Ordinal);
                                     }
@@ -790,8 +784,8 @@ namespace jp.lanleto.filedivider {
                     if (!ignore) {
                         if (isMinName(part) && words[part] == null) {
                             Word word = new Word(this);
-                            word.name = part;
-                            word.folder = part;
+                            word.name = (string)file.parts[part];
+                            word.folder = word.name;
                             word.isOneCodeType = isOneCodeType(word.name, useKANA, useZENKAKU);
                             // A new word starts as a normal word. The large priUpNum would rank it
                             // after any priority word that has a real number.
@@ -831,7 +825,7 @@ namespace jp.lanleto.filedivider {
                         pStartsWith = Pattern.compile("^" + convRegex(names.word.name) + ".*$", Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
                         pContains = Pattern.compile(".*" + convRegex(names.word.name) + ".*", Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
 
-                        string wordStr = convRegex(names.word.name);
+                        string wordStr = names.word.name;
                         int line = 0;
                         foreach (Filename file in files) {
                             string realname = file.filelist.name;

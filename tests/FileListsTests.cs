@@ -61,12 +61,17 @@ namespace jp.lanleto.filedivider.tests {
             Assert.Equal(divided, tree());
             Assert.Equal(new[] { "大阪城", "東京タワー" }, Directory.GetDirectories(root).Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal));
             Assert.DoesNotContain(lines, line => line.StartsWith("ERR") || line.StartsWith("Exception"));
+            // A "*." suffix list takes the extension off, so "JPG" is no word.
+            run("-restore");
+            run("-unuseRegexPostfix", "-postfix", "*.jpg|*.txt");
+            Assert.Equal(divided, tree());
         }
 
         [Fact]
         public void priorityWords() {
             write("東京 昼 02.jpg", "タワー 雪 03.jpg", "大阪城 桜 01.jpg", "大阪城 夜 02.jpg", "memo.txt");
-            run("-strPriUp", "@旅行|東京,タワー|大阪城");
+            // "FileDivider" is in the root's path only, so it moves no file.
+            run("-strPriUp", "@旅行|東京,タワー|大阪城|FileDivider");
             Assert.Equal(new[] {
                 "memo.txt", "旅行/大阪城/大阪城 夜 02.jpg", "旅行/大阪城/大阪城 桜 01.jpg", "旅行/東京/タワー 雪 03.jpg", "旅行/東京/東京 昼 02.jpg"
             }, tree());
