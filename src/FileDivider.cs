@@ -57,11 +57,11 @@ namespace jp.lanleto.filedivider {
         /// pBlank must be built before any split or convCode call, since both use it.
         /// </summary>
         public FileDivider() {
-            pBlank = Pattern.compile(regexBlank, Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
+            pBlank = new Regex(regexBlank, RegexOptions.IgnoreCase);
         }
         public FileDivider(System.Action<string> output) {
             this.stdout = output;
-            pBlank = Pattern.compile(regexBlank, Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
+            pBlank = new Regex(regexBlank, RegexOptions.IgnoreCase);
         }
 
         private void movePriorityWords(string folder, string root, bool is1stDatetimeFolder) {
@@ -80,7 +80,7 @@ namespace jp.lanleto.filedivider {
                     // extension. The default pattern is greedy, so "a.b.txt" gives "a.b" and
                     // ".txt".
                     if (useRegexPostfix) {
-                        MatchCollection ms = Pattern.compile(postfix, Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE).Matches(basename);
+                        MatchCollection ms = new Regex(postfix, RegexOptions.IgnoreCase).Matches(basename);
                         if (ms.Count > 0) {
                             basename = ms[0].Groups[1].Value;
                             string ext = ms[0].Groups[2].Value;
@@ -530,7 +530,7 @@ namespace jp.lanleto.filedivider {
                     }
                 }
                 if (strIgnoreWords != null) {
-                    this.pIgnoreWords = Pattern.compile(strIgnoreWords, Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
+                    this.pIgnoreWords = new Regex(strIgnoreWords, RegexOptions.IgnoreCase);
                 }
                 // Below the root, the name of every folder from this one up to the root is added
                 // to ignoreWords. This stops files from being sorted again into a folder named
@@ -572,7 +572,7 @@ namespace jp.lanleto.filedivider {
                         String ext = "";
                         if (this.strPostfix != null) {
                             if (useRegexPostfix) {
-                                MatchCollection ms = Pattern.compile(postfix, Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE).Matches(name);
+                                MatchCollection ms = new Regex(postfix, RegexOptions.IgnoreCase).Matches(name);
                                 if (ms.Count > 0) {
                                     name = ms[0].Groups[1].Value;
                                     ext = ms[0].Groups[2].Value;
@@ -821,9 +821,9 @@ namespace jp.lanleto.filedivider {
                         // These shared fields are rebuilt for each word and are what the
                         // one-argument isEquals, isStartsWith and isContains helpers match
                         // against.
-                        pEquals = Pattern.compile("^" + convRegex(names.word.name) + "$", Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
-                        pStartsWith = Pattern.compile("^" + convRegex(names.word.name) + ".*$", Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
-                        pContains = Pattern.compile(".*" + convRegex(names.word.name) + ".*", Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
+                        pEquals = new Regex("^" + convRegex(names.word.name) + "$", RegexOptions.IgnoreCase);
+                        pStartsWith = new Regex("^" + convRegex(names.word.name) + ".*$", RegexOptions.IgnoreCase);
+                        pContains = new Regex(".*" + convRegex(names.word.name) + ".*", RegexOptions.IgnoreCase);
 
                         string wordStr = names.word.name;
                         int line = 0;
@@ -928,9 +928,9 @@ namespace jp.lanleto.filedivider {
                         Names word = names[i];
                         if (word != null) {
 
-                            pEquals = Pattern.compile("^" + convRegex(word.word.name) + "$", Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
-                            pStartsWith = Pattern.compile("^" + convRegex(word.word.name) + ".*$", Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
-                            pContains = Pattern.compile(".*" + convRegex(word.word.name) + ".*", Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
+                            pEquals = new Regex("^" + convRegex(word.word.name) + "$", RegexOptions.IgnoreCase);
+                            pStartsWith = new Regex("^" + convRegex(word.word.name) + ".*$", RegexOptions.IgnoreCase);
+                            pContains = new Regex(".*" + convRegex(word.word.name) + ".*", RegexOptions.IgnoreCase);
 
                             int matches = word.allFolderMatches;
                             // A word is eligible only if its folder group has at least
@@ -1190,7 +1190,7 @@ namespace jp.lanleto.filedivider {
         /// "＊＊＊" work as wildcards.
         /// </summary>
         private bool isEquals(string src, string dst) {
-            Regex pattern = Pattern.compile("^" + convRegex(dst) + "$", Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
+            Regex pattern = new Regex("^" + convRegex(dst) + "$", RegexOptions.IgnoreCase);
             return pattern.IsMatch(src);
         }
 
@@ -1204,11 +1204,11 @@ namespace jp.lanleto.filedivider {
 
         private bool isStartsWith(string src, string dst)
         {
-            Regex pattern = Pattern.compile("^" + convRegex(dst) + ".*$", Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
+            Regex pattern = new Regex("^" + convRegex(dst) + ".*$", RegexOptions.IgnoreCase);
             return pattern.IsMatch(src);
         }
         private bool isContainsRegex(string src, string dst) {
-            Regex pattern = Pattern.compile(".*" + convRegex(dst) + ".*", Pattern.UNICODE_CASE | Pattern.CASE_INSENSITIVE);
+            Regex pattern = new Regex(".*" + convRegex(dst) + ".*", RegexOptions.IgnoreCase);
             return pattern.IsMatch(src);
         }
 
