@@ -595,8 +595,8 @@ namespace jp.lanleto.filedivider {
                                 }
                             }
                         }
-                        Filename filename = new Filename(this);
-                        filename.filelist = new Filelist(this);
+                        Filename filename = new Filename();
+                        filename.filelist = new Filelist();
                         filename.filelist.name = name;
                         filename.filelist.ext = ext;
                         filename.parts = new Hashtable();
@@ -783,7 +783,7 @@ namespace jp.lanleto.filedivider {
 
                     if (!ignore) {
                         if (isMinName(part) && words[part] == null) {
-                            Word word = new Word(this);
+                            Word word = new Word();
                             word.name = (string)file.parts[part];
                             word.folder = word.name;
                             word.isOneCodeType = isOneCodeType(word.name, useKANA, useZENKAKU);
@@ -812,7 +812,7 @@ namespace jp.lanleto.filedivider {
                         writeLine("counting-1(" + count + "/" + words.Count + ") : " + word.name);
                     }
                     if (word != null) {
-                        Names names = new Names(this);
+                        Names names = new Names();
                         names.word = word;
                         names.matches = 0;
                         names.allFolderMatches = 0;
@@ -834,7 +834,7 @@ namespace jp.lanleto.filedivider {
                             // Files already claimed have a null name and are skipped. Their index
                             // is still counted so positions stay in line.
                             if (realname != null && realname.Length > 0) {
-                                Filelist filelist = new Filelist(this);
+                                Filelist filelist = new Filelist();
                                 filelist.name = realname;
                                 filelist.ext = realext;
                                 // position is the file's index in files. adding uses it to find
@@ -2564,12 +2564,7 @@ namespace jp.lanleto.filedivider {
         /// folder used only at the root.
         /// </summary>
         private class Word {
-            private readonly FileDivider outerInstance;
-
-			public Word(FileDivider outerInstance) {
-				this.outerInstance = outerInstance;
-			}
-			internal string name;
+            internal string name;
             internal string folder;
             internal bool isOneCodeType;
             internal bool isPriUp;
@@ -2582,12 +2577,7 @@ namespace jp.lanleto.filedivider {
         /// passes on.
         /// </summary>
         private class Filelist {
-            private readonly FileDivider outerInstance;
-
-			public Filelist(FileDivider outerInstance) {
-				this.outerInstance = outerInstance;
-			}
-			internal string name;
+            internal string name;
             internal string ext;
             internal int position;
         }
@@ -2596,12 +2586,7 @@ namespace jp.lanleto.filedivider {
         /// A file plus its candidate parts, with upper-case keys mapped to the spelling seen.
         /// </summary>
         private class Filename {
-            private readonly FileDivider outerInstance;
-
-			public Filename(FileDivider outerInstance) {
-				this.outerInstance = outerInstance;
-			}
-			internal Filelist filelist;
+            internal Filelist filelist;
             internal Hashtable parts;
         }
 
@@ -2610,12 +2595,7 @@ namespace jp.lanleto.filedivider {
         /// share its folder.
         /// </summary>
         private class Names {
-            private readonly FileDivider outerInstance;
-
-			public Names(FileDivider outerInstance) {
-				this.outerInstance = outerInstance;
-			}
-			internal Word word;
+            internal Word word;
             internal int matches;
             internal int allFolderMatches;
             internal List<Filelist> matchFiles;
@@ -2735,12 +2715,7 @@ namespace jp.lanleto.filedivider {
         /// Character type codes returned by convCode.
         /// </summary>
         private class CodeType {
-            private readonly FileDivider outerInstance;
-
-			public CodeType(FileDivider outerInstance) {
-				this.outerInstance = outerInstance;
-			}
-			internal const int UNKOWN = 0;
+            internal const int UNKOWN = 0;
             internal const int BLANK = 1;
             internal const int NUMBER = 2;
             internal const int ALPHABET = 3;
