@@ -66,14 +66,10 @@ namespace jp.lanleto.filedivider {
 
         private void movePriorityWords(string folder, string root, bool is1stDatetimeFolder) {
             string[] entries = filelists.GetFileSystemEntries(folder);
-            List<FileTime> filetimes = new List<FileTime>();
 
             writeLine("picking priority words");
-            int i = 0;
-            int length = entries.Length;
             foreach (string entry in entries) {
                 string basename = Path.GetFileName(entry);
-                i++;
                 if (this.strPostfix != null) {
                     string postfix = this.strPostfix;
                     // With a regex suffix, group 1 is taken as the base name and group 2 as the
@@ -83,7 +79,6 @@ namespace jp.lanleto.filedivider {
                         MatchCollection ms = new Regex(postfix, RegexOptions.IgnoreCase).Matches(basename);
                         if (ms.Count > 0) {
                             basename = ms[0].Groups[1].Value;
-                            string ext = ms[0].Groups[2].Value;
                         }
                     } else {
                         // Non-regex suffixes are a '|' list. Items starting with "*." or "?." are
@@ -97,7 +92,6 @@ namespace jp.lanleto.filedivider {
                                 index = basename.LastIndexOf(word.Substring(1, word.Length - 1), StringComparison.Ordinal);
                             }
                             if (index >= 0) {
-                                string ext = basename.Substring(index);
                                 basename = basename.Substring(0, index);
                                 break;
                             }
@@ -427,9 +421,8 @@ namespace jp.lanleto.filedivider {
         /// Moves everything under root back to root through move2root.
         /// </summary>
         private bool demoving(string folder, string root) {
-            bool ret = false;
             filelists.move2root(root);
-            return ret;
+            return false;
         }
         /// <summary>
         /// Returns true where the length preference in NamesSort should be off: the root itself,
@@ -446,7 +439,6 @@ namespace jp.lanleto.filedivider {
             } else if (targetRecurse == 2 && strPriUp != null && strPriUp.Length > 0) {
                 string bprefix = null;
                 string[] words = strPriUp.Split('|');
-                bprefix = null;
                 foreach (string word in words) {
                     string priWord = word;
                     // In strPriUp, "@name" pushes a path segment onto the prefix and a bare "@"
@@ -455,8 +447,7 @@ namespace jp.lanleto.filedivider {
                         priWord = priWord.Substring(1);
                         if (priWord.Length == 0) {
                             if (bprefix != null) {
-                                int index = 0;
-                                index = bprefix.LastIndexOf("\\", StringComparison.Ordinal);
+                                int index = bprefix.LastIndexOf("\\", StringComparison.Ordinal);
                                 if (index >= 0) {
                                     bprefix = bprefix.Substring(0, index);
                                 } else {
@@ -493,8 +484,6 @@ namespace jp.lanleto.filedivider {
         }
 
         private void divide(string folder, string root) {
-
-            List<string> movedWord = new List<string>();
 
             bool isRoot = folder.Equals(root);
             // The relative path starts with a separator, so the split count is depth plus one. The
@@ -547,8 +536,7 @@ namespace jp.lanleto.filedivider {
 
                 //3.	根のフォルダに戻り全てのファイルとフォルダのファイル名をリストアップする
                 writeLine("parting... :" + folder);
-                string[] files;
-                files = filelists.GetFiles(folder);
+                string[] files = filelists.GetFiles(folder);
                 // A folder with between 1 and minFiles files is left alone, and its subfolders are
                 // not visited either. An empty folder still carries on to the recursion.
                 if (minFiles > 0 && files.Length > 0 && files.Length <= minFiles) {
@@ -728,8 +716,7 @@ namespace jp.lanleto.filedivider {
                                 shrinking(namelists, files2, isRoot);
                                 writeLine("adding...");
                                 {
-                                    List<Names> lists;
-                                    lists = adding(namelists, files2, isRoot);
+                                    List<Names> lists = adding(namelists, files2, isRoot);
                                     writeLine("moving...");
                                     moving(lists, folder, isRoot, is1stDatetimeFolder);
                                 }
@@ -744,8 +731,7 @@ namespace jp.lanleto.filedivider {
                 // depth and the ignored folder names stay correct.
                 if (useRecurse) {
                     //全てのフォルダについて同じように処理を行う。
-                    string[] dirctories;
-                    dirctories = filelists.GetDirectories(folder);
+                    string[] dirctories = filelists.GetDirectories(folder);
                     if (dirctories.Length > 0) {
                         foreach (String child_folder in dirctories) {
                             if (!child_folder.Equals(".") && !child_folder.Equals("..") && !child_folder.Equals(folder)) {
@@ -764,8 +750,6 @@ namespace jp.lanleto.filedivider {
                 if (count > 0 && count % 100 == 0 && logLevel >= 1) {
                     writeLine("pick(" + count + "/" + files.Length + ") -> " + file.filelist.name);
                 }
-                int partsLength = file.parts.Keys.Count;
-                int partsCount = 0;
                 foreach (string part in file.parts.Keys) {
                     bool ignore = false;
                     foreach (string ignoreWord in ignoreWords) {
@@ -793,7 +777,6 @@ namespace jp.lanleto.filedivider {
                             word.isPriUp = false;
                             words[toCase(word.name)] = word;
                         }
-                        partsCount++;
                     }
                 }
                 count++;
@@ -2322,8 +2305,7 @@ namespace jp.lanleto.filedivider {
         //キーフレーズ抽出サービスによる分割
         virtual public string[] wordSplit3(string str) {
 			string APPID = "YOUR_APP_ID";
-            System.Net.WebRequest req;
-            req = System.Net.WebRequest.Create("http://jlp.yahooapis.jp/KeyphraseService/V1/extract?appid=" + APPID
+            System.Net.WebRequest req = System.Net.WebRequest.Create("http://jlp.yahooapis.jp/KeyphraseService/V1/extract?appid=" + APPID
                               + "&sentence=" + System.Uri.EscapeDataString(str) + "&output=json");
             req.Headers.Add("Accept-Language:ja,en-us;q=0.7,en;q=0.3");
             System.Net.WebResponse response = req.GetResponse();
@@ -2360,8 +2342,7 @@ namespace jp.lanleto.filedivider {
         /// </summary>
         virtual public string[] wordSplit4(string str) {
 			string APPID = "YOUR_APP_ID";
-			System.Net.WebRequest req;
-			req = System.Net.WebRequest.Create("http://jlp.yahooapis.jp/DAService/V1/parse?appid=" + APPID
+			System.Net.WebRequest req = System.Net.WebRequest.Create("http://jlp.yahooapis.jp/DAService/V1/parse?appid=" + APPID
 			                  + "&sentence=" + System.Uri.EscapeDataString(str));
 			req.Headers.Add("Accept-Language:ja,en-us;q=0.7,en;q=0.3");
 			System.Net.WebResponse response = req.GetResponse();
@@ -2376,11 +2357,11 @@ namespace jp.lanleto.filedivider {
 			string rest = "";
 
 			a = a.Replace('\n', ' ');
-			foreach (object o in System.Text.RegularExpressions.Regex.Matches(a, "\\<MorphemList\\>.*?\\<\\/MorphemList\\>")) {
-				MatchCollection ss = System.Text.RegularExpressions.Regex.Matches(((System.Text.RegularExpressions.Match)o).Value, "\\<Surface\\>.*?\\<\\/Surface\\>");
+			foreach (Match morphemList in System.Text.RegularExpressions.Regex.Matches(a, "\\<MorphemList\\>.*?\\<\\/MorphemList\\>")) {
+				MatchCollection ss = System.Text.RegularExpressions.Regex.Matches(morphemList.Value, "\\<Surface\\>.*?\\<\\/Surface\\>");
 				bool afterBlank = false;
-				foreach (object o2 in ss) {
-					string surface = ((System.Text.RegularExpressions.Match)o2).Value;
+				foreach (Match surfaceMatch in ss) {
+					string surface = surfaceMatch.Value;
 					int index = surface.IndexOf("</Surface>");
 					// 9 is the length of "<Surface>", so only the text between the tags is kept.
 					surface = surface.Substring(9, index - 9);
@@ -2411,11 +2392,9 @@ namespace jp.lanleto.filedivider {
 		/// </summary>
 		virtual public bool isOneCodeType(string str, bool useKana, bool useZenkaku) {
 			int start = 0;
-			int codeType=-1;
-			codeType = convCode(str.Substring(start, 1), useKana, useZenkaku);
+			int codeType = convCode(str.Substring(start, 1), useKana, useZenkaku);
 			for (; start < str.Length; start++) {
-				string str2;
-				str2 = str.Substring(start, 1);
+				string str2 = str.Substring(start, 1);
 				if (codeType != convCode(str2, useKana, useZenkaku)) {
 					return false;
 				}
@@ -2536,8 +2515,7 @@ namespace jp.lanleto.filedivider {
                 str2 = str.Replace("＊＊＊", ".*");
             } else {
                 for (int i = 0; i < str.Length; i++) {
-                    string s;
-                    s = str.Substring(i, 1);
+                    string s = str.Substring(i, 1);
                     if (s == "." || s == "*" || s == "(" || s == ")" || s == "[" || s == "]" || s == "^" || s == "$" || s == "\\" || s == "+" || s == "-") {
                         str2 = str2 + "\\";
                     }
@@ -2639,9 +2617,7 @@ namespace jp.lanleto.filedivider {
                     bool pri1 = o1.word.isPriUp;
                     bool pri2 = o2.word.isPriUp;
                     if (pri1 && pri2) {
-                        int pri3 = o1.word.priUpNum;
-                        int pri4 = o2.word.priUpNum;
-                        compare = pri3 - pri4;
+                        compare = o1.word.priUpNum - o2.word.priUpNum;
                     } else if (pri1) {
                         compare = -1;
                     } else if (pri2) {
@@ -2732,16 +2708,14 @@ namespace jp.lanleto.filedivider {
         }
 
         object isMatchKey(Hashtable tbl, string key) {
-            object o = tbl[key];
-            return o;
+            return tbl[key];
         }
 
         /// <summary>
         /// Hashtable keys are upper-cased so that word lookups ignore case.
         /// </summary>
         private string toCase(string str) {
-            string upper = str.ToUpper();
-            return upper;
+            return str.ToUpper();
         }
     }
 }
