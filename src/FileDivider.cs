@@ -2083,33 +2083,33 @@ namespace jp.lanleto.filedivider {
 
         //wordSplit_Xstart系を使ったアルゴリズム
         virtual public string[] wordSplit05(string str) {
-            string[] s11000 = null;
+            string[] ret = null;
 
             for (int i = 1; i < 7; i++) {
                 string[] s10X = wordSplit_Xstart(str, i);
                 string[] s11X = wordSplit_Xstart1(str, i);
                 string[] s12X = wordSplit_Xstart2(str, i);
 
-                if (s11000 == null) {
+                if (ret == null) {
                     string[] ss = new string[s10X.Length + s11X.Length + s12X.Length];
 
 
                     s10X.CopyTo(ss, 0);
                     s11X.CopyTo(ss, s10X.Length);
                     s12X.CopyTo(ss, s10X.Length + s11X.Length);
-                    s11000 = ss;
+                    ret = ss;
 
                 } else {
-                    string[] ss = new string[s11000.Length + s10X.Length + s11X.Length + s12X.Length];
+                    string[] ss = new string[ret.Length + s10X.Length + s11X.Length + s12X.Length];
 
-                    s11000.CopyTo(ss, 0);
-                    s10X.CopyTo(ss, s11000.Length);
-                    s11X.CopyTo(ss, s11000.Length + s10X.Length);
-                    s12X.CopyTo(ss, s11000.Length + s10X.Length + s11X.Length);
-                    s11000 = ss;
+                    ret.CopyTo(ss, 0);
+                    s10X.CopyTo(ss, ret.Length);
+                    s11X.CopyTo(ss, ret.Length + s10X.Length);
+                    s12X.CopyTo(ss, ret.Length + s10X.Length + s11X.Length);
+                    ret = ss;
                 }
             }
-            return s11000;
+            return ret;
         }
 
         /// <summary>
@@ -2349,15 +2349,15 @@ namespace jp.lanleto.filedivider {
 			System.Text.Encoding enc = System.Text.Encoding.GetEncoding("UTF-8");
 			Stream st = response.GetResponseStream();
 			StreamReader sr = new StreamReader(st, enc);
-			String a = sr.ReadToEnd();
+			String xmlText = sr.ReadToEnd();
 			sr.Close();
 			st.Close();
 			List<String> ret = new List<String>();
 			string w = "";
 			string rest = "";
 
-			a = a.Replace('\n', ' ');
-			foreach (Match morphemList in System.Text.RegularExpressions.Regex.Matches(a, "\\<MorphemList\\>.*?\\<\\/MorphemList\\>")) {
+			xmlText = xmlText.Replace('\n', ' ');
+			foreach (Match morphemList in System.Text.RegularExpressions.Regex.Matches(xmlText, "\\<MorphemList\\>.*?\\<\\/MorphemList\\>")) {
 				MatchCollection ss = System.Text.RegularExpressions.Regex.Matches(morphemList.Value, "\\<Surface\\>.*?\\<\\/Surface\\>");
 				bool afterBlank = false;
 				foreach (Match surfaceMatch in ss) {
