@@ -131,7 +131,6 @@ namespace jp.lanleto.filedivider {
                                     isExists = isContains(basename, priWord1);
                                 }
                                 if (isExists) {
-                                    //5.	優先ワードのファイルを移動するフォルダを決める
                                     string newfolder = folder + "\\" + folderName + "\\";
                                     filelists.CreateDirectory(newfolder);
                                     try {
@@ -534,7 +533,6 @@ namespace jp.lanleto.filedivider {
                     }
                 }
 
-                //3.	根のフォルダに戻り全てのファイルとフォルダのファイル名をリストアップする
                 writeLine("parting... :" + folder);
                 string[] files = filelists.GetFiles(folder);
                 // A folder with between 1 and minFiles files is left alone, and its subfolders are
@@ -556,7 +554,6 @@ namespace jp.lanleto.filedivider {
                             continue;
                         }
 
-                        //4.	リストアップした全てのファイルとフォルダのファイル名から階層レベルよりも深いフォルダはなくフォルダ名を移動するフォルダとする
                         String ext = "";
                         if (this.strPostfix != null) {
                             if (useRegexPostfix) {
@@ -588,7 +585,6 @@ namespace jp.lanleto.filedivider {
                         filename.filelist.name = name;
                         filename.filelist.ext = ext;
                         filename.parts = new Hashtable();
-                        //7.	リストアップされたファイル名を区切る
                         foreach (string str in wordSplits(wordsplitVersion, name)) {
                             // Keeps only parts of at least minName trimmed characters that are not
                             // all ASCII digits, not all punctuation, and pass the length rule in
@@ -695,14 +691,11 @@ namespace jp.lanleto.filedivider {
                         }
                     }
 
-                    //5.	優先ワードのファイルを移動するフォルダを決める
                     writeLine("prioriting... :" + folder);
                     {
                         Filename[] files2 = filenames.ToArray();
 
 
-                        //10.	単語リストにあるファイルの分類を行う。
-                        //7.	フォルダが存在しないならフォルダを作成する
                         {
 
                             Hashtable words = new Hashtable();
@@ -1007,7 +1000,6 @@ namespace jp.lanleto.filedivider {
                     }
 
                     string src, dst;
-                    //5.	優先ワードのファイルを移動するフォルダを決める
                     string path = folder + "\\" + newfolder;
                     if (this.useMoveFile) {
                         try {
