@@ -86,9 +86,7 @@ namespace jp.lanleto.filedivider {
                         string[] postfixs = this.strPostfix.Split('|');
                         foreach (string word in postfixs) {
                             int index = basename.IndexOf(word, StringComparison.Ordinal);
-                            if (word.Substring(0, 2) == "*.") {
-                                index = basename.LastIndexOf(word.Substring(1, word.Length - 1), StringComparison.Ordinal);
-                            } else if (word.Substring(0, 2) == "?.") {
+                            if (word.Substring(0, 2) == "*." || word.Substring(0, 2) == "?.") {
                                 index = basename.LastIndexOf(word.Substring(1, word.Length - 1), StringComparison.Ordinal);
                             }
                             if (index >= 0) {
@@ -567,9 +565,7 @@ namespace jp.lanleto.filedivider {
                                 string[] postfixs = this.strPostfix.Split('|');
                                 foreach (string word in postfixs) {
                                     int index = name.IndexOf(word, StringComparison.Ordinal);
-                                    if (word.Substring(0, 2) == "*.") {
-                                        index = name.LastIndexOf(word.Substring(1, word.Length-1), StringComparison.Ordinal);
-                                    } else if (word.Substring(0, 2) == "?.") {
+                                    if (word.Substring(0, 2) == "*." || word.Substring(0, 2) == "?.") {
                                         index = name.LastIndexOf(word.Substring(1, word.Length-1), StringComparison.Ordinal);
                                     }
                                     if (index >= 0) {
