@@ -128,7 +128,10 @@ namespace jp.lanleto.filedivider {
                                 } else {
                                     isExists = isContains(basename, priWord1);
                                 }
-                                if (isExists) {
+                                // An entry that already is, or lies in, its priority folder below
+                                // the root is left where it is, so a pass below the root does not
+                                // move it one level deeper again.
+                                if (isExists && !(entry.Substring(root.Length) + "\\").Contains("\\" + folderName.TrimStart('\\') + "\\")) {
                                     string newfolder = folder + "\\" + folderName + "\\";
                                     filelists.CreateDirectory(newfolder);
                                     try {

@@ -75,6 +75,17 @@ namespace jp.lanleto.filedivider.tests {
             Assert.Equal(new[] {
                 "memo.txt", "旅行/大阪城/大阪城 夜 02.jpg", "旅行/大阪城/大阪城 桜 01.jpg", "旅行/東京/タワー 雪 03.jpg", "旅行/東京/東京 昼 02.jpg"
             }, tree());
+            // Below the top folder, -useRecurseWords leaves what already lies in its priority folder
+            // where it is. -recurseLevel 4 makes a run that would not end stop instead.
+            Directory.Delete(root, true);
+            write("Lake Como 01.jpg", "Lake Como 02.jpg", "Lake Garda 03.jpg", "Lake Garda 04.jpg", "memo a.txt", "memo b.txt",
+                  "2024/Lake Bled 1.jpg", "2024/Lake Bled 2.jpg", "2024/memo c.txt", "2024/memo d.txt");
+            run("-useRecurseWords", "-recurseLevel", "4", "-strPriUp", "@Trip|Lake");
+            Assert.Equal(new[] {
+                "2024/Trip/Lake/Lake Bled 1.jpg", "2024/Trip/Lake/Lake Bled 2.jpg", "2024/memo c.txt", "2024/memo d.txt",
+                "Trip/Lake/Garda/Lake Garda 03.jpg", "Trip/Lake/Garda/Lake Garda 04.jpg", "Trip/Lake/Lake Como 01.jpg", "Trip/Lake/Lake Como 02.jpg",
+                "memo/memo a.txt", "memo/memo b.txt"
+            }, tree());
         }
 
         [Fact]
